@@ -24,7 +24,7 @@ namespace Mouse_Firmware_Multiple_Update.Common
 
         public static void Error(string className, string info)
         {
-            WriteLog("ERROE", className, info);
+            WriteLog("ERROR", className, info);
         }
 
 
