@@ -203,6 +203,8 @@ namespace Mouse_Firmware_Multiple_Update
                             btn_Close.Visibility = Visibility.Visible;                //显示关闭按钮
                         });
 
+                        if (_IsSilentInstall) { System.Environment.Exit(0); }       //静默安装模式下直接退出
+
                         return;
                     }
 
