@@ -147,7 +147,7 @@ namespace Mouse_Firmware_Multiple_Update
                 }
 
                 //开启线程处理更新流程
-                Thread thread = new Thread(new ThreadStart(() =>
+                ThreadStart work = new ThreadStart(() =>
                 {
                     // The connection opened on the UI thread is used and closed on this worker
                     // thread.
@@ -161,7 +161,7 @@ namespace Mouse_Firmware_Multiple_Update
 
 
                     //判断解析结果
-                    if (jsonInfo.Property("Info") == null || jsonInfo.Property("Info").ToString() == "")
+                    if (jsonInfo.Property("Info") == null || jsonInfo.Property("Info").Value.ToString() == "")
                     {
                         LogUtil.Error("MainWindow", "Flashing JObject.Parse fail");
 
@@ -260,6 +260,25 @@ namespace Mouse_Firmware_Multiple_Update
                     if (_IsSilentInstall) { System.Environment.Exit(0); }       //静默安装模式下直接退出
 
 
+                });
+
+                // An exception on the worker thread, such as from an unreadable config.db or a
+                // missing key, is shown as a failure instead of ending the process.
+                Thread thread = new Thread(new ThreadStart(() =>
+                {
+                    try { work(); }
+                    catch (Exception e)
+                    {
+                        LogUtil.Error("MainWindow", "Flashing fail:" + e.Message);
+
+                        this.Dispatcher.Invoke(() =>
+                        {
+                            tb_Content.Text = "Flash fail, JObject Parse fail!";
+                            btn_Close.Visibility = Visibility.Visible;                //显示关闭按钮
+                        });
+
+                        if (_IsSilentInstall) { System.Environment.Exit(0); }       //静默安装模式下直接退出
+                    }
                 }));
 
                 thread.Start();

@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 using Mouse_Firmware_Multiple_Update.Common;
 using Xunit;
 
@@ -42,27 +43,36 @@ namespace Mouse_Firmware_Multiple_Update.Tests
         }
 
         [Fact]
-        public void ActionWaitsForTheProgramAndFailsForAMissingOne()
+        public async Task ActionWaitsForTheProgramAndFailsForAMissingOne()
         {
             string done = Path.GetTempFileName() + ".done";
             Assert.True(ExecUtil.Action(Script("sleep 1; echo ok > \"$1\""), done, true));
             Assert.True(File.Exists(done));
 
             Assert.False(ExecUtil.Action("/nonexistent/M4_F1.0_to_F1.9.exe", "", true));
+
+            // More output than a pipe holds must not keep the program from ending.
+            string loud = Script("head -c 1000000 /dev/zero; head -c 1000000 /dev/zero >&2");
+            Assert.True(await Task.Run(() => ExecUtil.Action(loud, "", true)).WaitAsync(TimeSpan.FromSeconds(10)));
         }
 
         [Fact]
-        public void ActionWithReturnGivesStandardOutputAndEmptyOnStandardError()
+        public async Task ActionWithReturnGivesStandardOutputAndEmptyOnStandardError()
         {
             Assert.Equal("hello\n", ExecUtil.ActionWithReturn(Script("echo hello"), ""));
             Assert.Equal("", ExecUtil.ActionWithReturn(Script("echo hello; echo broken >&2"), ""));
+
+            // More output than a pipe holds, on either stream, must not keep the program from ending.
+            string large = await Task.Run(() => ExecUtil.ActionWithReturn(Script("head -c 1000000 /dev/zero | tr '\\0' x"), "")).WaitAsync(TimeSpan.FromSeconds(10));
+            Assert.Equal(1000000, large.Length);
+            Assert.Equal("", await Task.Run(() => ExecUtil.ActionWithReturn(Script("echo hello; head -c 1000000 /dev/zero >&2"), "")).WaitAsync(TimeSpan.FromSeconds(10)));
         }
 
         [Fact]
         public void ActionWithNoWaitReturnsWhileTheProgramRuns()
         {
             string done = Path.GetTempFileName() + ".done";
-            ExecUtil.ActionWithNoWait(Script("sleep 2; echo ok > \"$1\""), done);
+            ExecUtil.ActionWithNoWait(Script("sleep 2; head -c 1000000 /dev/zero; echo ok > \"$1\""), done);
             Assert.False(File.Exists(done));
 
             for (int i = 0; i < 100 && !File.Exists(done); i++) Thread.Sleep(100);

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Threading;
+using System.Threading.Tasks;
 using System.IO;
 using System.Windows;
 
@@ -63,6 +64,8 @@ namespace Mouse_Firmware_Multiple_Update.Common
                 // With shell execution this can return null, for example when an existing process
                 // handles the request. The next call then throws, and the method returns false.
                 Process cmdprocess = Process.Start(cmdsi);                          //启动可执行程序
+                // Redirected output is read and dropped, so the child never blocks on a full pipe.
+                if (!bUseShellExecute) { cmdprocess.BeginOutputReadLine(); cmdprocess.BeginErrorReadLine(); }
 
                 //等待程序执行完毕
                 cmdprocess.WaitForExit();
@@ -118,9 +121,11 @@ namespace Mouse_Firmware_Multiple_Update.Common
 
                 cmdsi.Verb = "runas";                                               //提升应用程序权限（需要配置UAC）
 
-                // This process is not waited on or closed, so the child keeps running after this
-                // method returns.
+                // This process is not waited on, so the child keeps running after this method
+                // returns. Its redirected output is read and dropped, and it is closed when it exits.
                 Process cmdprocess = Process.Start(cmdsi);                          //启动可执行程序
+                if (!bUseShellExecute) { cmdprocess.BeginOutputReadLine(); cmdprocess.BeginErrorReadLine(); }
+                if (cmdprocess != null) { cmdprocess.EnableRaisingEvents = true; cmdprocess.Exited += (sender, args) => cmdprocess.Close(); }
             }
             catch (Exception e)
             {
@@ -139,9 +144,8 @@ namespace Mouse_Firmware_Multiple_Update.Common
             {
                 //获取所有进程
                 Process[] processes = System.Diagnostics.Process.GetProcesses();
-                // The try block wraps the whole loop. If Kill throws, for example on access denied
-                // or a process that has already exited, the remaining matching processes are
-                // skipped.
+                // If Kill throws, for example on access denied or a process that has already
+                // exited, the failure is logged and the remaining matching processes are still killed.
                 foreach (Process subprocess in processes)
                 {
                     //与指定进程名匹配则杀死进程
@@ -149,8 +153,15 @@ namespace Mouse_Firmware_Multiple_Update.Common
                     {
                         // CloseMainWindow only posts a close request. Kill follows immediately
                         // without waiting for the process to exit.
-                        subprocess.CloseMainWindow();
-                        subprocess.Kill();
+                        try
+                        {
+                            subprocess.CloseMainWindow();
+                            subprocess.Kill();
+                        }
+                        catch (Exception e)
+                        {
+                            LogUtil.Error("ExecUtil", "KillProcessByName fail:" + e.Message);
+                        }
                     }
 
                 }
@@ -212,14 +223,18 @@ namespace Mouse_Firmware_Multiple_Update.Common
                 // always returns null.
                 StreamReader reader = cmdprocess.StandardOutput;                     //获取子进程标准输出
                 StreamReader reader_err = cmdprocess.StandardError;                  //获取子进程错误输出
+                // Both are read while the child runs, so it never blocks on a full pipe.
+                Task<string> result_read = reader.ReadToEndAsync();
+                Task<string> error_read = reader_err.ReadToEndAsync();
 
                 //等待程序执行完毕
                 while (!cmdprocess.HasExited) Thread.Sleep(1000);
 
                 // Exit is polled once per second, so the result can arrive up to a second after
                 // the child ends.
-                string result = reader.ReadToEnd();
-                string error = reader_err.ReadToEnd();
+                string result = result_read.Result;
+                string error = error_read.Result;
+                cmdprocess.Close();
 
                 //返回值不为空且错误输出为空
                 return !string.IsNullOrEmpty(result) && string.IsNullOrEmpty(error) ? result : "";

@@ -97,8 +97,8 @@ namespace Mouse_Firmware_Multiple_Update.Common
                 // Identifiers cannot be bound as parameters, so the table name and column list are
                 // spliced into the SQL as text.
                 string sql = "create table if not exists " + sTableName + " (" + sColumnInfo + ")";
-                SQLiteCommand command_table = new SQLiteCommand(sql, m_dbConnection);
-                command_table.ExecuteNonQuery();
+                using (SQLiteCommand command_table = new SQLiteCommand(sql, m_dbConnection))
+                    command_table.ExecuteNonQuery();
 
                 return true;
             }
@@ -125,11 +125,13 @@ namespace Mouse_Firmware_Multiple_Update.Common
                 // Only the inserted value is parameterized. The table and column names are
                 // inserted as plain text.
                 string sql = "insert into " + sTableName + " (" + sColumnName + ") values (@info)";
-                SQLiteCommand command_fill_tabletest = new SQLiteCommand(sql, m_dbConnection);
-                // A null value is stored as an empty string.
-                command_fill_tabletest.Parameters.AddWithValue("@info", sInfoText ?? "");
+                using (SQLiteCommand command_fill_tabletest = new SQLiteCommand(sql, m_dbConnection))
+                {
+                    // A null value is stored as an empty string.
+                    command_fill_tabletest.Parameters.AddWithValue("@info", sInfoText ?? "");
 
-                command_fill_tabletest.ExecuteNonQuery();
+                    command_fill_tabletest.ExecuteNonQuery();
+                }
             }
             catch (Exception e)
             {
@@ -151,17 +153,19 @@ namespace Mouse_Firmware_Multiple_Update.Common
             {
                 // Every row is read. Without ORDER BY, "last" means the last row SQLite returns.
                 string sql = "select * from " + sTableName;
-                SQLiteCommand command_select = new SQLiteCommand(sql, m_dbConnection);
+                // The reader and the command are disposed, so closing the connection releases the file.
+                using (SQLiteCommand command_select = new SQLiteCommand(sql, m_dbConnection))
+                using (SQLiteDataReader reader = command_select.ExecuteReader())
+                {
+                    String content = "";
 
-                SQLiteDataReader reader = command_select.ExecuteReader();
-                String content = "";
+                    // Each row overwrites content. An empty table returns "", and a missing column
+                    // throws, which also returns "".
+                    while (reader.Read())                                        //读取要查询表的每一行
+                        content = reader[sColumnName].ToString();                   //返回第x行，'content'列 
 
-                // Each row overwrites content. An empty table returns "", and a missing column
-                // throws, which also returns "".
-                while (reader.Read())                                        //读取要查询表的每一行
-                    content = reader[sColumnName].ToString();                   //返回第x行，'content'列 
-
-                return content;
+                    return content;
+                }
             }
             catch (Exception e)
             {
