@@ -125,12 +125,12 @@ namespace Mouse_Firmware_Multiple_Update.Common
                 // Only the inserted value is parameterized. The table and column names are
                 // inserted as plain text.
                 string sql = "insert into " + sTableName + " (" + sColumnName + ") values (@info)";
-                using (SQLiteCommand command_fill_tabletest = new SQLiteCommand(sql, m_dbConnection))
+                using (SQLiteCommand command_fill = new SQLiteCommand(sql, m_dbConnection))
                 {
                     // A null value is stored as an empty string.
-                    command_fill_tabletest.Parameters.AddWithValue("@info", sInfoText ?? "");
+                    command_fill.Parameters.AddWithValue("@info", sInfoText ?? "");
 
-                    command_fill_tabletest.ExecuteNonQuery();
+                    command_fill.ExecuteNonQuery();
                 }
             }
             catch (Exception e)
