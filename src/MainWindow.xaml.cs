@@ -36,13 +36,13 @@ namespace Mouse_Firmware_Multiple_Update
             this.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             this.ResizeMode = ResizeMode.NoResize;
 
-            // DisposeResource must run before LedApi.Init, because GmLedLib.dll is only on disk
+            // ExtractResource must run before LedApi.Init, because GmLedLib.dll is only on disk
             // after extraction.
             InitializeComponent();
 
 
             //释放资源文件
-            DisposeResource();
+            ExtractResource();
 
 
             //初始化
@@ -125,7 +125,7 @@ namespace Mouse_Firmware_Multiple_Update
 
                 //读取Update信息数据库
                 string spath = AppDomain.CurrentDomain.BaseDirectory;
-                // This opens config.db, the file DisposeResource extracted into the base
+                // This opens config.db, the file ExtractResource extracted into the base
                 // directory.
                 bool bSuccess = SqliteUtil.ConnectToDatabase(spath + "config", out m_dbConnection);
 
@@ -294,24 +294,24 @@ namespace Mouse_Firmware_Multiple_Update
         /// <summary>
         /// 释放Firmware多合一更新的资源文件
         /// </summary>
-        private void DisposeResource()
+        private void ExtractResource()
         {
             // The try block covers the whole loop. The first failure, such as a locked target
             // file, stops extraction of every later file.
             try
             {
                 //需要释放的资源文件
-                string[] lstDispose = {"config.db",
+                string[] lstExtract = {"config.db",
                                         "M4_F1.0_to_F1.9.exe", "M4_F1.1_to_F1.9.exe", "M4_F1.2_to_F1.9.exe", "M4_F1.3_to_F1.9.exe", "M4_F1.4_to_F1.9.exe", "M4_F1.5_to_F1.9.exe",
                                         "M4_F1.6_to_F1.9.exe", "M4_F1.7_to_F1.9.exe", "M4_F1.8_to_F1.9.exe", "GmLedLib.dll", "GvDisplay.dll", "GvIllumLib.dll",
                                         "GvIntelI2C.dll", "mfc110u.dll", "msvcp110.dll", "msvcr110.dll", "vcruntime140.dll", "vcruntime140_1.dll",
                                         "Newtonsoft.Json.dll", "SQLite.Interop.dll", "System.Data.SQLite.dll" };
 
                 //依次释放文件
-                for (int i = 0; i < lstDispose.Length; i++)
+                for (int i = 0; i < lstExtract.Length; i++)
                 {
                     // Each name must match a file in this assembly's "resource/" folder.
-                    StreamResourceInfo res = Application.GetResourceStream(new Uri("pack://application:,,,/Mouse_Firmware_Multiple_Update;component/resource/" + lstDispose[i]));
+                    StreamResourceInfo res = Application.GetResourceStream(new Uri("pack://application:,,,/Mouse_Firmware_Multiple_Update;component/resource/" + lstExtract[i]));
 
                     // Missing resources are skipped without a log entry.
                     if (res == null) { continue; }
@@ -320,7 +320,7 @@ namespace Mouse_Firmware_Multiple_Update
                     Stream stream = res.Stream;
 
                     // 生成目标文件路径
-                    string path = AppDomain.CurrentDomain.BaseDirectory + lstDispose[i];
+                    string path = AppDomain.CurrentDomain.BaseDirectory + lstExtract[i];
 
                     //创建并写入文件到路径里
                     using (FileStream filestream = File.Create(path))
@@ -333,7 +333,7 @@ namespace Mouse_Firmware_Multiple_Update
             }
             catch(Exception e)
             {
-                LogUtil.Error("MainWindow", "DisposeResource fail:" + e.Message);
+                LogUtil.Error("MainWindow", "ExtractResource fail:" + e.Message);
             }
         }
     }
